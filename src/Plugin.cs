@@ -7,7 +7,7 @@ using UnityEngine;
 namespace SteamStatusSpoof
 {
     /// <summary>
-    /// The plugin id doubles as the Harmony id, so UnpatchSelf removes only the patches registered
+    /// The plugin id doubles as the Harmony id, so UnpatchAll(GUID) removes only the patches registered
     /// under it.
     /// </summary>
     [BepInPlugin(PluginInfo.GUID, PluginInfo.Name, PluginInfo.Version)]
@@ -89,7 +89,7 @@ namespace SteamStatusSpoof
         {
             StatusMenu.Close();
             // Errors from unpatching during shutdown are ignored.
-            try { _harmony?.UnpatchSelf(); }
+            try { _harmony?.UnpatchAll(PluginInfo.GUID); }
             catch { }
         }
     }
