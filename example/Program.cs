@@ -25,22 +25,22 @@ namespace Example
             Call("Awake");
 
             string line;
-            while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+            while ((line = Console.ReadLine()?.Trim()) != null && line != "quit")
             {
-                string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+                string[] words = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
                 if (words.Length == 0) continue;
                 string command = words[0];
-                string rest = words.Length > 1 ? line.Trim().Substring(command.Length).Trim() : "";
-                Console.WriteLine("> " + line.Trim());
-                if ((command == "press" || command == "release") && Enum.TryParse(rest, out KeyCode key))
+                string rest = line.Substring(command.Length).Trim();
+                Console.WriteLine("> " + line);
+                if (command == "press" || command == "release")
                 {
+                    if (!Enum.TryParse(rest, out KeyCode key))
+                    {
+                        Console.WriteLine("unknown key: " + rest);
+                        continue;
+                    }
                     if (command == "press") Input.Press(key);
                     else Input.Release(key);
-                }
-                else if (command == "press" || command == "release")
-                {
-                    Console.WriteLine("unknown key: " + rest);
-                    continue;
                 }
                 else if (command == "wait" && float.TryParse(rest, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float seconds))
                 {
@@ -52,7 +52,7 @@ namespace Example
                 else if (command == "game" && words.Length > 1) game.SetRichPresence(words[1], words.Length > 2 ? words[2] : "");
                 else
                 {
-                    Console.WriteLine("unknown command: " + line.Trim());
+                    Console.WriteLine("unknown command: " + line);
                     continue;
                 }
                 RunFrame();
