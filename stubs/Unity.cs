@@ -322,7 +322,6 @@ namespace UnityEngine
             {
                 clientRect.x += _dragX;
                 clientRect.y += _dragY;
-                _dragPending = false;
             }
             window.Rect = clientRect;
             return clientRect;
