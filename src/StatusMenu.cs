@@ -78,8 +78,8 @@ namespace SteamStatusSpoof
 
         private static void DrawWindow(int id)
         {
-            // These labels use fixed rects inside the title area, while the layout calls below
-            // follow them.
+            // These labels use fixed rects inside the title area. The layout below starts at the
+            // window's 12 px top padding, so its first space clears the labels' 42 px plus 8 px.
             GUI.Label(new Rect(0, 0, _rect.width, 22), "Steam 状态伪装", StatusMenuTheme.LabelStyle);
 
             StatusMode mode = StatusState.CurrentMode;
@@ -88,7 +88,7 @@ namespace SteamStatusSpoof
                             : "已清空";
             GUI.Label(new Rect(0, 24, _rect.width, 18), "当前模式: " + modeName, StatusMenuTheme.ModeStyle);
 
-            GUILayout.Space(8);
+            GUILayout.Space(38);
             GUILayout.Label("自定义显示状态", StatusMenuTheme.LabelStyle);
 
             GUILayout.BeginVertical();
