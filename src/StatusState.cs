@@ -107,8 +107,8 @@ namespace SteamStatusSpoof
                 // Marks the game's presence service dirty so it resends its keys through the
                 // patched setter. If the service is missing, nothing is resent until the game's
                 // next own update.
-                var renderer = GameHandler.GetService<RichPresenceService>();
-                renderer?.Dirty();
+                var service = GameHandler.GetService<RichPresenceService>();
+                service?.Dirty();
             }
             catch (Exception e)
             {
