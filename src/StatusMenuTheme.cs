@@ -199,10 +199,10 @@ namespace SteamStatusSpoof
 
                     // The +0.5 gives a one-pixel soft falloff. For r = 10, dist 10 gives alpha 0.5
                     // and dist 10.5 gives alpha 0.
-                    float alphaMask = Mathf.Clamp01((edgeOuter - dist + 0.5f));
+                    float alphaMask = Mathf.Clamp01(edgeOuter - dist + 0.5f);
                     // The inner threshold is 1 px smaller, so a band about 1 px wide takes the
                     // edge colour before the fill begins.
-                    float edgeMask = Mathf.Clamp01((edgeInner - dist + 0.5f));
+                    float edgeMask = Mathf.Clamp01(edgeInner - dist + 0.5f);
                     Color c = Color.Lerp(edge, fill, edgeMask);
                     c.a *= alphaMask;
                     colors[y * size + x] = c;
